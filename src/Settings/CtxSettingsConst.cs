@@ -3,7 +3,6 @@ using System.Linq;
 using System.Security;
 using Microsoft.Win32;
 using Windows.Win32;
-using Windows.Win32.Foundation;
 using Windows.Win32.Security;
 
 namespace Settings

@@ -9,5 +9,6 @@ namespace Obrotro.Settings.Library
         ApplicationServersSection_ServerName,
         ServerSection_ConnectionBar,
         ServerSection_InitialProgram,
+        UniqueId,
     }
 }

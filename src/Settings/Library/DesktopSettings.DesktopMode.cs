@@ -1,6 +1,5 @@
 using System;
 using Obrotro.Settings.Library;
-using Obrotro.CCM.ClientLibrary;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using Microsoft.Win32;

@@ -1,6 +1,5 @@
 using System;
 using Obrotro.Settings.Library;
-using Obrotro.CCM.ClientLibrary;
 using System.Runtime.CompilerServices;
 using System.Drawing;
 using Microsoft.Win32;

@@ -1,4 +1,3 @@
-using Obrotro.CCM.ClientLibrary;
 using System.Threading;
 using System.Runtime.CompilerServices;
 using Microsoft.Win32;
@@ -73,7 +72,7 @@ namespace Obrotro.Settings.Library
                 string uniqueId;
                 // The unique id is fetched from the session profile only when none was supplied;
                 // it may still come back empty.
-                CcmSdk.GetIcaProfileString(_ccmSessionId, CCMIcaProfileStringOption.UniqueId, out uniqueId);
+                CcmHelper.GetIcaProfileString(_ccmSessionId, CCMIcaProfileStringOption.UniqueId, out uniqueId);
                 UniqueId = uniqueId;
             }
 

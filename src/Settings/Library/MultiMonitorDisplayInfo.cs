@@ -36,7 +36,7 @@ namespace Obrotro.Settings.Library
         /// </summary>
         public static MultiMonitorDisplayInfo Parse(string info)
         {
-            ArgumentNullException.ThrowIfNull(info);
+            if (info is null) throw new ArgumentNullException(nameof(info));
             const string nonCaptureGroup_MonitorInfoParse = @"{(-?\d+),(-?\d+),(-?\d+),(-?\d+)}";
             
             int leftInt;

@@ -260,7 +260,7 @@ namespace Obrotro.Settings.Library
         /// <returns><see langword="true"/> if the layout was decoded; otherwise, <see langword="false"/>.</returns>
         public static bool TryDecode(uint bitmask, out MultiMonitorCustomLayout layout)
         {
-            TraceModule<MyTraceModuleInstaller>.TraceInformation($"{nameof(TryDecode)}: bitmask={bitmask:b}");
+            TraceModule<MyTraceModuleInstaller>.TraceInformation($"{nameof(TryDecode)}: bitmask={Convert.ToString(bitmask, 2)}");
 
             layout = Empty;
             // Zero means no display selected and is never a valid layout.
@@ -271,7 +271,7 @@ namespace Obrotro.Settings.Library
 
             IReadOnlyList<DisplayInfo> connectedDisplays = DisplayHelper.GetDisplayLayout() ?? Array.Empty<DisplayInfo>();
             // This multi-monitor custom layout is invalid because it selects a display that is not connected.
-            if (BitOperations.Log2(bitmask) + 1 > connectedDisplays.Count)
+            if ((ulong)bitmask >> connectedDisplays.Count != 0)
             {
                 return false;
             }
@@ -372,7 +372,7 @@ namespace Obrotro.Settings.Library
         public static MultiMonitorCustomLayout Parse(string layout)
         {
             // Null throws. The expected format is the ToString output: entries joined by '|'.
-            ArgumentNullException.ThrowIfNull(layout, nameof(layout));
+            if (layout is null) throw new ArgumentNullException(nameof(layout));
 
             // Split always returns at least one element, so an empty string reaches
             // MultiMonitorDisplayInfo.Parse instead of returning Empty.

@@ -1,5 +1,4 @@
 using System;
-using Obrotro.Gacs.WinCLI;
 using Microsoft.Win32;
 
 #pragma warning disable 1591

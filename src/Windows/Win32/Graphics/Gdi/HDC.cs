@@ -52,9 +52,9 @@ internal readonly unsafe struct HDC : System.IEquatable<HDC>
     /// </summary>
     public override string ToString() => $"0x{((nint)this.Value):x}";
 
-    public static implicit operator nint(HDC value) => new nint(value.Value);
+    public static implicit operator nint(HDC value) => (nint)value.Value;
 
-    public static explicit operator HDC(nint value) => new HDC(value.ToPointer());
+    public static explicit operator HDC(nint value) => new HDC((void*)value);
 
-    public static explicit operator HDC(nuint value) => new HDC(value.ToPointer());
+    public static explicit operator HDC(nuint value) => new HDC((void*)value);
 }

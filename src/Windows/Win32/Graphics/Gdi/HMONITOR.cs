@@ -51,12 +51,12 @@ internal readonly unsafe struct HMONITOR : System.IEquatable<HMONITOR>
 
     public override string ToString() => $"0x{((nint)this.Value):x}";
 
-    public static implicit operator nint(HMONITOR value) => new nint(value.Value);
+    public static implicit operator nint(HMONITOR value) => (nint)value.Value;
 
     /// <summary>
     /// Explicit so an arbitrary integer does not silently become a monitor handle.
     /// </summary>
-    public static explicit operator HMONITOR(nint value) => new HMONITOR(value.ToPointer());
+    public static explicit operator HMONITOR(nint value) => new HMONITOR((void*)value);
 
-    public static explicit operator HMONITOR(nuint value) => new HMONITOR(value.ToPointer());
+    public static explicit operator HMONITOR(nuint value) => new HMONITOR((void*)value);
 }
