@@ -62,9 +62,12 @@ namespace Obrotro.Settings.Library
 			_internalFullscreenMode = (FullscreenMode?)EnumValueFromText((string)store.GetSetting("InternalFullscreenMode"), typeof(FullscreenMode));
 			
 
+			// Read before LoadMultiMonitorCustomLayout: its store's Commit closes the same registry key,
+			// and under Mono that also closes the handle that this store holds.
+			DPI = (int?)store.GetSetting("DPI", typeof(int));
+
 			LoadMultiMonitorCustomLayout();
 
-			DPI = (int?)store.GetSetting("DPI", typeof(int));
 			store.Commit();
 		}
 
