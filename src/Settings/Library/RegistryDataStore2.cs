@@ -48,7 +48,8 @@ namespace Obrotro.Settings.Library
 
         public void SetSetting(string name, object value, RegistryValueKind valueKind)
         {
-            _userSettingsKey?.SetValue(name, value, valueKind);
+            // A value of String kind is stored as its text, as Windows does; Mono's registry rejects an enum.
+            _userSettingsKey?.SetValue(name, valueKind == RegistryValueKind.String ? value.ToString() : value, valueKind);
         }
 
         public void DeleteSetting(string name)
