@@ -175,7 +175,7 @@ namespace Obrotro.Settings.Library
             try
             {
                 // A missing file gives an empty store. Other I/O errors propagate to the caller.
-                parseConfigFile(File.ReadAllLines(configFilePath, Encoding.UTF8), uniqueId);
+                parseConfigFile(File.ReadAllLines(configFilePath, Encoding.UTF8), UniqueId);
             }
             catch (FileNotFoundException)
             {
@@ -194,7 +194,7 @@ namespace Obrotro.Settings.Library
 
             foreach (var line in allConfigData)
             {
-                var matchDesktop = Regex.Match(line, @"^\[(?<desktop>.+)\]\s*$");
+                var matchDesktop = Regex.Match(line, @"^\[(?<desktop>.*)\]\s*$");
                 if (matchDesktop.Success)
                 {
                     thisDesktop = uniqueId == matchDesktop.Groups["desktop"].Value;
