@@ -1,5 +1,6 @@
 #!/usr/bin/env bash
-# Builds everything (the library, the stand-ins in stubs/ and the tests) and runs the tests under Mono.
+# Builds everything (the library, the stand-ins in stubs/, the tests and the example) and runs the tests
+# under Mono.
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Obrotro.Settings.sln
