@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Win32;
 
 namespace Tests
@@ -10,7 +11,7 @@ namespace Tests
     sealed class RegistryScope : IDisposable
     {
         public const string Viewer = @"Software\Obrotro\XenDesktop\DesktopViewer";
-        private readonly System.Collections.Generic.List<Action> cleanups = new System.Collections.Generic.List<Action>();
+        private readonly List<Action> cleanups = new List<Action>();
 
         public void Set(RegistryKey hive, string path, string name, object value)
         {
