@@ -100,9 +100,13 @@ namespace Tests
 
                 settings.WindowedBounds = new Rectangle(1, 2, 3, 4);
                 settings.InternalWindowState = InternalWindowStates.Windowed;
+                settings.MultiMonitorCustomLayout = MultiMonitorCustomLayout.Parse("{100,0,100,100}|{0,0,100,100}");
                 settings.Commit();
 
                 var read = new PerDesktopSettings(desktop);
+                Assert.Equal("{100,0,100,100}|{0,0,100,100}", read.MultiMonitorCustomLayout.ToString());
+                read.Commit();
+                Assert.Contains("MultiMonitor_CustomLayout={100,0,100,100}|{0,0,100,100}", File.ReadAllText(file));
                 Assert.Equal(new Rectangle(1, 2, 3, 4), read.WindowedBounds);
                 Assert.Equal(InternalWindowStates.Windowed, read.InternalWindowState);
                 Assert.Equal(120, read.DPI);

@@ -184,9 +184,9 @@ namespace Obrotro.Settings.Library
 
         /// <summary>
         /// A "[id]" header toggles which section is current. Only key=value lines whose value is
-        /// word characters or hyphens are kept, and other lines in this desktop's section are
-        /// dropped. Repeated keys or repeated sections for this id merge, with the last value
-        /// winning.
+        /// empty or made of word characters, hyphens, braces, commas and bars (as in a custom
+        /// layout) are kept, and other lines in this desktop's section are dropped. Repeated keys
+        /// or repeated sections for this id merge, with the last value winning.
         /// </summary>
         private void parseConfigFile(IEnumerable<string> allConfigData, string uniqueId)
         {
@@ -201,7 +201,7 @@ namespace Obrotro.Settings.Library
                 }
                 else if (thisDesktop)
                 {
-                    var matchData = Regex.Match(line, @"^\s*(?<key>\w+)\s*=\s*(?<val>[\w-]+)\s*$");
+                    var matchData = Regex.Match(line, @"^\s*(?<key>\w+)\s*=\s*(?<val>[\w{},|-]*)\s*$");
                     if (matchData.Success)
                     {
                         var key = matchData.Groups["key"].Value;
@@ -279,8 +279,8 @@ namespace Obrotro.Settings.Library
                 throw new InvalidOperationException("cannot write, is read only");
             }
 
-            // regType is not used in file mode. A value containing spaces or other symbols is
-            // written, but it is dropped by the parser on the next load.
+            // regType is not used in file mode. A value containing spaces or symbols other than
+            // those of a custom layout is written, but it is dropped by the parser on the next load.
             configData[settingName] = settingValue.ToString();
         }
     }
