@@ -15,7 +15,7 @@ namespace Tests
         public GlobalSettingsTests()
         {
             Environment.SetEnvironmentVariable("SHARED_CONFIG_FILE", sharedConfig);
-            foreach (string name in new[] { "DisableDisconnectWarning", "DisableICOFocusFix", "PreventAlwaysOnTopWindowPopover" })
+            foreach (string name in new[] { "DisableDisconnectWarning", "DisableICOFocusFix", "PreventAlwaysOnTopWindowPopover", "ExtendConnectScreenMS", "PreventCgpWarnings" })
                 registry.RemoveValueLater(Registry.CurrentUser, RegistryScope.Viewer, name);
         }
 
@@ -52,11 +52,15 @@ namespace Tests
             settings.DisableDisconnectWarning = true;
             settings.DisableICOFocusFix = false;
             settings.PreventAlwaysOnTopWindowPopover = GlobalSettings.PREVENT_ALWAYS_ON_TOP_WINDOW_POPOVER_VALUE_ENABLED_ON_WIN7;
+            settings.ExtendConnectScreenMS = 2500;
+            settings.PreventCgpWarnings = false;
 
             var read = new GlobalSettings();
             Assert.True(read.DisableDisconnectWarning);
             Assert.False(read.DisableICOFocusFix);
             Assert.Equal(GlobalSettings.PREVENT_ALWAYS_ON_TOP_WINDOW_POPOVER_VALUE_ENABLED_ON_WIN7, read.PreventAlwaysOnTopWindowPopover);
+            Assert.Equal(2500, read.ExtendConnectScreenMS);
+            Assert.False(read.PreventCgpWarnings);
         }
 
         [Fact]
@@ -110,9 +114,11 @@ namespace Tests
         }
 
         [Fact]
-        public void ToolbarOptionsComeFromPolicyThenSharedConfigThenTheDefault()
+        public void ToolbarOptionsComeFromPolicyThenSharedConfigThenTheUsersPolicyThenTheDefault()
         {
             registry.Set(Registry.LocalMachine, ToolbarPolicy, "Usb", "False");
+            registry.Set(Registry.CurrentUser, ToolbarPolicy, "Disconnect", "True");
+            registry.Set(Registry.CurrentUser, ToolbarPolicy, "MultiMonitor", 0);
             registry.Set(Registry.LocalMachine, ToolbarPolicy, "Lock", 0);
             registry.Set(Registry.LocalMachine, ToolbarPolicy, "Fullscreen", 1);
             File.WriteAllLines(sharedConfig, new[] { "[Toolbar]", "Usb=true", "Disconnect=false", "[ICA Client]", "enableCsiNotifications=True" });
@@ -122,6 +128,7 @@ namespace Tests
             Assert.False(settings.Toolbar.IsOptionEnabled(ToolbarOptionNames.Lock));
             Assert.True(settings.Toolbar.IsOptionEnabled(ToolbarOptionNames.Fullscreen));
             Assert.False(settings.Toolbar.IsOptionEnabled("disconnect"));
+            Assert.False(settings.Toolbar.IsOptionEnabled(ToolbarOptionNames.MultiMonitor));
             Assert.True(settings.Toolbar.IsOptionEnabled(ToolbarOptionNames.Preferences));
             Assert.True(settings.CSINotification.IsOptionEnabled("enableCsiNotifications"));
             Assert.False(settings.Toolbar.IsOptionEnabled("NotAnOption"));

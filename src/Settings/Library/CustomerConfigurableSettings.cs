@@ -26,7 +26,7 @@ namespace Obrotro.Settings.Library
             {
                 var key = @"SOFTWARE\Policies\Obrotro\ICA Client\" + registrySubKey;
                 using (var machinePolicyRegKey = Registry.LocalMachine.OpenSubKey(key, false))
-                using (var userAppRegKey = Registry.LocalMachine.OpenSubKey(key, false))
+                using (var userAppRegKey = Registry.CurrentUser.OpenSubKey(key, false))
                 {
                     // Lookups are case-insensitive, so option names differing only by case throw
                     // here and fall into the catch below.
@@ -57,7 +57,7 @@ namespace Obrotro.Settings.Library
         }
 
         /// <summary>
-        /// Precedence is machine policy, then shared config, then the second key, then
+        /// Precedence is machine policy, then shared config, then the user's policy key, then
         /// defaultValue. An exception affects only this option, which gets the default.
         /// </summary>
         private static bool FetchSetting(string name, bool defaultValue, RegistryKey machinePolicyRegKey, RegistryKey userAppRegKey, string gacsKey)

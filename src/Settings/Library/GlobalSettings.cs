@@ -95,6 +95,14 @@ namespace Obrotro.Settings.Library
 				{
 					store.SetSetting("DisableICOFocusFix", _DisableICOFocusFix.Value);
 				}
+				if (_ExtendConnectScreenMS.HasValue)
+				{
+					store.SetSetting("ExtendConnectScreenMS", _ExtendConnectScreenMS.Value);
+				}
+				if (_PreventCgpWarnings.HasValue)
+				{
+					store.SetSetting("PreventCgpWarnings", _PreventCgpWarnings.Value);
+				}
 				if(_PreventAlwaysOnTopWindowPopover.HasValue)
 				{
 					store.SetSetting("PreventAlwaysOnTopWindowPopover", _PreventAlwaysOnTopWindowPopover.Value);
@@ -208,7 +216,8 @@ namespace Obrotro.Settings.Library
 			const int sizeOfTokElevType = sizeof(uint);
 			Span<byte> bytes = stackalloc byte[sizeOfTokElevType];
 
-			using var safeAccessTokenHandle = new Microsoft.Win32.SafeHandles.SafeAccessTokenHandle(currentIdentity.Token);
+			// The identity owns this handle and closes it itself.
+			var safeAccessTokenHandle = currentIdentity.AccessToken;
 			if (!PInvoke.GetTokenInformation(safeAccessTokenHandle, TOKEN_INFORMATION_CLASS.TokenElevationType, bytes, out var retLen))
 			{
 				var exc = Marshal.GetExceptionForHR(Marshal.GetHRForLastWin32Error())!;
