@@ -76,6 +76,7 @@ namespace Tests
         {
             var settings = new PerDesktopSettings(desktop);
             settings.MultiMonitorCustomLayout = MultiMonitorCustomLayout.Parse("{0,0,100,100}");
+            Assert.Equal("{0,0,100,100}", settings.MultiMonitorCustomLayout.ToString());
             settings.Commit();
             settings.DPI = 96;
             settings.Commit();
@@ -133,6 +134,7 @@ namespace Tests
                 new ArtificialMonitor(new RectangleF(0, 0, 0.5f, 1), 96),
                 new ArtificialMonitor(new RectangleF(0.5f, 0, 0.5f, 1), 144),
             }, 1, true);
+            Assert.Equal(1, settings.ArtificialMonitorLayout.PrimaryMonitor);
             settings.Commit();
 
             var read = new PerDesktopSettings(desktop).ArtificialMonitorLayout;

@@ -77,11 +77,11 @@ namespace Obrotro.Settings.Library
 		private ArtificialMonitorLayout _artificialMonitorLayout;
 		public ArtificialMonitorLayout ArtificialMonitorLayout
 		{
-			// Each read reloads from the registry, which replaces a value assigned but not yet
-			// committed.
+			// Each read reloads from the registry unless an assigned value waits for Commit.
 			get
 			{
-				LoadMonitorLayoutFromRegistry();
+				if (!artificialMonitorLayout_Changed)
+					LoadMonitorLayoutFromRegistry();
 				return _artificialMonitorLayout;
 			}
 			set
@@ -144,7 +144,7 @@ namespace Obrotro.Settings.Library
 			{
 				// A missing key makes GetValue throw. The catch below handles it and gives
 				// OneMonitor.
-				var key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Obrotro\\XenDesktop\\DesktopViewer");
+				using var key = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Obrotro\\XenDesktop\\DesktopViewer");
 
 				string monitorTable = (string)key.GetValue("MonitorTable");
 				if (monitorTable == null)

@@ -197,7 +197,7 @@ namespace Obrotro.Settings.Library
             }
 
             IReadOnlyList<MultiMonitorDisplayInfo> selectedDisplays = Displays ?? Array.Empty<MultiMonitorDisplayInfo>();
-            IReadOnlyList<DisplayInfo> connectedDisplays = DisplayHelper.GetDisplayLayout();
+            IReadOnlyList<DisplayInfo> connectedDisplays = DisplayHelper.GetDisplayLayout() ?? Array.Empty<DisplayInfo>();
             // This multi-monitor custom layout is invalid if it has more displays than AUTO-ALL.
             if (selectedDisplays.Count > connectedDisplays.Count ||
                 // This multi-monitor custom layout is invalid because <see cref="uint"/> is a 32-bits integer.

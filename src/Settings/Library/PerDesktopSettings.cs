@@ -189,9 +189,10 @@ namespace Obrotro.Settings.Library
 		{
 			get
 			{
-				// Each read reloads from the store, so edits to the returned instance are lost
-				// unless the property is reassigned before Commit.
-				LoadMultiMonitorCustomLayout();
+				// Each read reloads from the store unless an assigned layout waits for Commit, so
+				// edits to the returned instance are lost unless the property is reassigned before Commit.
+				if (!_multiMonitorCustomLayoutChanged)
+					LoadMultiMonitorCustomLayout();
 				return _multiMonitorCustomLayout;
 			}
 			set
