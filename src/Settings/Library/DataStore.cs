@@ -162,10 +162,14 @@ namespace Obrotro.Settings.Library
         /// </summary>
         private readonly string configFilePath;
         /// <summary>
-        /// Kept verbatim, including lines before the first section header, and written back after
-        /// this desktop's section.
+        /// Kept verbatim and written back after this desktop's section.
         /// </summary>
         private readonly List<string> configDataNotForThisDesktop = new List<string>(); //  These are data other desktops.
+        /// <summary>
+        /// Lines before the first section header, kept verbatim and written back before this
+        /// desktop's section.
+        /// </summary>
+        private readonly List<string> configDataBeforeFirstSection = new List<string>();
         private readonly Dictionary<string, string> configData = new Dictionary<string, string>();
 
         public FileDataStore(string uniqueId, string configFilePath, bool writing)
@@ -191,6 +195,7 @@ namespace Obrotro.Settings.Library
         private void parseConfigFile(IEnumerable<string> allConfigData, string uniqueId)
         {
             bool thisDesktop = false;
+            var linesNotForThisDesktop = configDataBeforeFirstSection;
 
             foreach (var line in allConfigData)
             {
@@ -198,6 +203,7 @@ namespace Obrotro.Settings.Library
                 if (matchDesktop.Success)
                 {
                     thisDesktop = uniqueId == matchDesktop.Groups["desktop"].Value;
+                    linesNotForThisDesktop = configDataNotForThisDesktop;
                 }
                 else if (thisDesktop)
                 {
@@ -213,13 +219,14 @@ namespace Obrotro.Settings.Library
                 // This desktop's header and lines are not kept here, because Commit writes the
                 // section afresh.
                 if (!thisDesktop)
-                    configDataNotForThisDesktop.Add(line);
+                    linesNotForThisDesktop.Add(line);
             }
         }
 
         /// <summary>
         /// Does nothing unless the store was opened for writing. The whole file is rewritten with
-        /// this desktop's section first, then a blank line, then the other desktops' lines. Values
+        /// the lines before the first section header first, then this desktop's section, then a
+        /// blank line, then the other desktops' lines. Values
         /// loaded from the file but not set again are written back unchanged.
         /// </summary>
         public override void Commit()
@@ -227,6 +234,10 @@ namespace Obrotro.Settings.Library
             if (Writing)
             {
                 var w = new StreamWriter(configFilePath);
+                foreach (var dataBeforeFirstSection in configDataBeforeFirstSection)
+                {
+                    w.WriteLine(dataBeforeFirstSection);
+                }
                 w.WriteLine("[" + UniqueId + "]");
                 foreach (var kvp in configData)
                 {
