@@ -78,6 +78,14 @@ namespace Tests
             Assert.Null(settings.UniqueId);
             Assert.Equal(DesktopMode.Windowed, settings.DesktopMode);
             Assert.Equal(DockPosition.Top, settings.Toolbar_Windowed_DockPosition);
+
+            // With no event to wait on, the DesktopMode listener raises nothing.
+            int changes = 0;
+            DesktopSettings.SettingsChangedEventHandler<DesktopMode> onChange = (sender, args) => Interlocked.Increment(ref changes);
+            settings.DesktopModeChanged += onChange;
+            Thread.Sleep(100);
+            settings.DesktopModeChanged -= onChange;
+            Assert.Equal(0, changes);
         }
 
         [Fact]
@@ -131,13 +139,18 @@ namespace Tests
         {
             var listener = new DesktopSettings(43, desktop);
             var writer = new DesktopSettings(43, desktop);
+            var bystander = new DesktopSettings(45, desktop);
             var desktopModes = new System.Collections.Concurrent.BlockingCollection<SettingsChangedEventArgs<DesktopMode>>();
             var displayModes = new System.Collections.Concurrent.BlockingCollection<SettingsChangedEventArgs<DisplayMode>>();
-            DesktopSettings.SettingsChangedEventHandler<DesktopMode> onDesktopMode = (sender, args) => desktopModes.Add(args);
-            DesktopSettings.SettingsChangedEventHandler<DisplayMode> onDisplayMode = (sender, args) => displayModes.Add(args);
+            Thread desktopModeListener = null, displayModeListener = null;
+            DesktopSettings.SettingsChangedEventHandler<DesktopMode> onDesktopMode = (sender, args) => { desktopModeListener = Thread.CurrentThread; desktopModes.Add(args); };
+            DesktopSettings.SettingsChangedEventHandler<DisplayMode> onDisplayMode = (sender, args) => { displayModeListener = Thread.CurrentThread; displayModes.Add(args); };
+            DesktopSettings.SettingsChangedEventHandler<DisplayMode> onBystander = (sender, args) => displayModes.Add(args);
 
             listener.DesktopModeChanged += onDesktopMode;
+            listener.DesktopModeChanged += onDesktopMode;
             listener.DisplayModeChanged += onDisplayMode;
+            bystander.DisplayModeChanged += onBystander;
             try
             {
                 writer.DesktopMode = DesktopMode.Fullscreen;
@@ -147,13 +160,24 @@ namespace Tests
                 writer.DisplayMode = DisplayMode.ActualSize;
                 Assert.True(displayModes.TryTake(out var displayMode, 5000));
                 Assert.Equal(("DisplaySetting", DisplayMode.ActualSize), (displayMode.Name, displayMode.Value));
+
+                // Removing the last handler ends this instance's listeners, and wakes no other.
+                listener.DisplayModeChanged -= onDisplayMode;
+                listener.DesktopModeChanged -= onDesktopMode;
+                listener.DesktopModeChanged -= onDesktopMode;
+                Assert.True(desktopModeListener.Join(5000));
+                Assert.True(displayModeListener.Join(5000));
+                Assert.Empty(displayModes);
             }
             finally
             {
                 listener.DisplayModeChanged -= onDisplayMode;
                 listener.DesktopModeChanged -= onDesktopMode;
-                // The DesktopMode listener ends only when it wakes on the next change.
+                listener.DesktopModeChanged -= onDesktopMode;
+                bystander.DisplayModeChanged -= onBystander;
+                // Wakes listeners that a failed assertion leaves waiting.
                 writer.DesktopMode = DesktopMode.Windowed;
+                writer.DisplayMode = DisplayMode.ChangingResolution;
             }
         }
 

@@ -14,6 +14,7 @@ namespace Obrotro.Settings.Library
         #region Private Fields
 
         private EventWaitHandle _desktopModeChanged_GlobalEventHandle;
+        private readonly EventWaitHandle _desktopModeChanged_CancelHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
         private SettingsChangedEventHandler<DesktopMode> _desktopModeChanged;
         private Thread _desktopModeChanged_Thread;
 
@@ -66,16 +67,21 @@ namespace Obrotro.Settings.Library
             {
                 _desktopModeChanged += value;
 
-                // Every add starts another listener thread, so each one waits on the same
-                // auto-reset event and one signal wakes only one of them.
+                // One listener thread per instance, started by the first add.
+                if (_desktopModeChanged_Thread != null) return;
                 _desktopModeChanged_Thread = new Thread(() =>
                 {
                     while (_desktopModeChanged != null)
                     {
+                        if (_desktopModeChanged_GlobalEventHandle == null)
+                        {
+                            Obrotro.Diagnostics.Tracing.TraceModule<MyTraceModuleInstaller>.TraceError("Required handles are null, error!");
+                            return;
+                        }
                         Obrotro.Diagnostics.Tracing.TraceModule<MyTraceModuleInstaller>.TraceInformation("Waiting for DesktopMode to change.");
-                        // Blocks until the named event is set; there is no cancel handle here, so
-                        // the thread wakes only on a change.
-                        _desktopModeChanged_GlobalEventHandle?.WaitOne();
+                        // Wakes on a change or on this instance's cancel handle, set when the last
+                        // handler is removed.
+                        WaitHandle.WaitAny(new WaitHandle[] { _desktopModeChanged_GlobalEventHandle, _desktopModeChanged_CancelHandle });
                         Obrotro.Diagnostics.Tracing.TraceModule<MyTraceModuleInstaller>.TraceInformation("DesktopMode has change.");
                         
                         // The value is re-read from the registry when the change arrives rather
@@ -95,10 +101,10 @@ namespace Obrotro.Settings.Library
             {
                 _desktopModeChanged -= value;
 
-                // Clearing the field does not stop the thread; the loop ends only after its next
-                // wake finds no handlers.
+                // The cancel handle wakes the thread, and the loop ends as it finds no handlers.
                 if (_desktopModeChanged == null)
                 {
+                    _desktopModeChanged_CancelHandle.Set();
                     _desktopModeChanged_Thread = null;
                 }
             }

@@ -69,7 +69,7 @@ namespace Obrotro.Settings.Library
             {
                 _displayModeChanged += value;
 
-                // Unlike DesktopModeChanged, only one listener thread is started per instance
+                // As with DesktopModeChanged, only one listener thread is started per instance
                 // while the field is set.
                 if (_displayModeChanged_Thread == null)
                 {
@@ -105,8 +105,6 @@ namespace Obrotro.Settings.Library
                 _displayModeChanged -= value;
                 if (_displayModeChanged == null)
                 {
-                    // Setting the static cancel handle can wake a listener belonging to another
-                    // instance, since the handle is shared.
                     _cancelHandle?.Set();
                     _displayModeChanged_Thread = null;
                 }

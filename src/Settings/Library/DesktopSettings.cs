@@ -12,10 +12,9 @@ namespace Obrotro.Settings.Library
         #region Private Fields
 
         /// <summary>
-        /// Static and auto-reset, so one Set wakes a single waiter across all instances of this
-        /// class, not one per session.
+        /// Auto-reset and per instance, so a Set wakes only this instance's DisplayMode listener.
         /// </summary>
-        private static readonly EventWaitHandle _cancelHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
+        private readonly EventWaitHandle _cancelHandle = new EventWaitHandle(false, EventResetMode.AutoReset);
 
         private uint _ccmSessionId;
 
