@@ -1,6 +1,4 @@
 using Obrotro.Diagnostics.Tracing;
-using Obrotro.Utilities;
-using Microsoft.Win32;
 
 namespace Obrotro.Settings.Library
 {
