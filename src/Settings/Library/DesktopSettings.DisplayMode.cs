@@ -13,7 +13,7 @@ namespace Obrotro.Settings.Library
     {
         #region Private Fields
 
-        private EventWaitHandle _displayModeChnaged_GlobalEventHandle;
+        private EventWaitHandle _displayModeChanged_GlobalEventHandle;
         private SettingsChangedEventHandler<DisplayMode> _displayModeChanged;
         private Thread _displayModeChanged_Thread;
 
@@ -54,7 +54,7 @@ namespace Obrotro.Settings.Library
                     value.ToString(),
                     RegistryValueKind.String
                 );
-                _displayModeChnaged_GlobalEventHandle?.Set();
+                _displayModeChanged_GlobalEventHandle?.Set();
             }
         }
 
@@ -77,16 +77,16 @@ namespace Obrotro.Settings.Library
                         {
                             while (_displayModeChanged != null)
                             {
-                                if (_displayModeChnaged_GlobalEventHandle == null || _cancelHandle == null)
+                                if (_displayModeChanged_GlobalEventHandle == null || _cancelHandle == null)
                                 {
                                     Obrotro.Diagnostics.Tracing.TraceModule<MyTraceModuleInstaller>.TraceError("Rquired handles are null, error!");
                                     return;
                                 }
                                 Obrotro.Diagnostics.Tracing.TraceModule<MyTraceModuleInstaller>.TraceInformation("Waiting for DisplayMode to change.");
 
-                                // Wakes on a display change or on the shared cancel handle; in
-                                // both cases handlers run once more if any remain.
-                                WaitHandle.WaitAny(new WaitHandle[] { _displayModeChnaged_GlobalEventHandle, _cancelHandle });
+                                // Wakes on a display change or on this instance's cancel handle;
+                                // in both cases handlers run once more if any remain.
+                                WaitHandle.WaitAny(new WaitHandle[] { _displayModeChanged_GlobalEventHandle, _cancelHandle });
                                 Obrotro.Diagnostics.Tracing.TraceModule<MyTraceModuleInstaller>.TraceInformation("DisplayMode has changed.");
                                 
                                 _displayModeChanged?.Invoke(null, new SettingsChangedEventArgs<DisplayMode>() {

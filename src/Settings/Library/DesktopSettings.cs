@@ -95,7 +95,7 @@ namespace Obrotro.Settings.Library
             // The registry value is named DisplaySetting, and the event name follows the value
             // name rather than the property name.
             string displayModeEventName = $"Obrotro.Settings.DisplaySetting.{_ccmSessionId}";
-            _displayModeChnaged_GlobalEventHandle = new EventWaitHandle(false, EventResetMode.AutoReset, displayModeEventName);
+            _displayModeChanged_GlobalEventHandle = new EventWaitHandle(false, EventResetMode.AutoReset, displayModeEventName);
             Obrotro.Diagnostics.Tracing.TraceModule<MyTraceModuleInstaller>.TraceInformation("Created global event: {0}", displayModeEventName);
         }
 
