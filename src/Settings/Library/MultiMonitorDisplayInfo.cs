@@ -37,7 +37,7 @@ namespace Obrotro.Settings.Library
         public static MultiMonitorDisplayInfo Parse(string info)
         {
             if (info is null) throw new ArgumentNullException(nameof(info));
-            const string nonCaptureGroup_MonitorInfoParse = @"{(-?\d+),(-?\d+),(-?\d+),(-?\d+)}";
+            const string boundsPattern = @"{(-?\d+),(-?\d+),(-?\d+),(-?\d+)}";
             
             int leftInt;
             int topInt;
@@ -47,27 +47,27 @@ namespace Obrotro.Settings.Library
             if (info.Contains(':'))
             {
                 // setting string is of the form: 4:{-1920,-294,1920,1050}:{0,0,1920,1080}:{96}:{-1080,34,0,1114}
-                var leftRightRegex = new Regex(@"([1-8]):" + nonCaptureGroup_MonitorInfoParse);
+                var boundsRegex = new Regex(@"([1-8]):" + boundsPattern);
                 // Takes the first rect after a count of 1-8. The example gives X -1920, Y -294,
                 // width 1920 and height 1050.
-                var leftRightMatch = leftRightRegex.Match(info.Trim());
+                var boundsMatch = boundsRegex.Match(info.Trim());
 
-                leftInt = int.Parse(leftRightMatch.Groups[2].Value);
-                topInt = int.Parse(leftRightMatch.Groups[3].Value);
-                widthInt = int.Parse(leftRightMatch.Groups[4].Value);
-                heightInt = int.Parse(leftRightMatch.Groups[5].Value);
+                leftInt = int.Parse(boundsMatch.Groups[2].Value);
+                topInt = int.Parse(boundsMatch.Groups[3].Value);
+                widthInt = int.Parse(boundsMatch.Groups[4].Value);
+                heightInt = int.Parse(boundsMatch.Groups[5].Value);
             }
             else
             {
                 // setting string is of the form: {-1080,34,0,1114}
-                var leftRightRegex = new Regex(nonCaptureGroup_MonitorInfoParse);
+                var boundsRegex = new Regex(boundsPattern);
                 // Text with no match leaves empty groups, so int.Parse throws FormatException.
-                var leftRightMatch = leftRightRegex.Match(info.Trim());
+                var boundsMatch = boundsRegex.Match(info.Trim());
 
-                leftInt = int.Parse(leftRightMatch.Groups[1].Value);
-                topInt = int.Parse(leftRightMatch.Groups[2].Value);
-                widthInt = int.Parse(leftRightMatch.Groups[3].Value);
-                heightInt = int.Parse(leftRightMatch.Groups[4].Value);
+                leftInt = int.Parse(boundsMatch.Groups[1].Value);
+                topInt = int.Parse(boundsMatch.Groups[2].Value);
+                widthInt = int.Parse(boundsMatch.Groups[3].Value);
+                heightInt = int.Parse(boundsMatch.Groups[4].Value);
             }
 
             var rect = new Rectangle(leftInt, topInt, widthInt, heightInt);

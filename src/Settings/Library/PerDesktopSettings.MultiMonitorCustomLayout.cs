@@ -279,14 +279,14 @@ namespace Obrotro.Settings.Library
             List<MultiMonitorDisplayInfo> selectedDisplays = new List<MultiMonitorDisplayInfo>(connectedDisplays.Count);
             // Output follows connected-display order, not the order used when encoding. A round
             // trip can therefore reorder the displays.
-            for (int count = 0; count < connectedDisplays.Count; ++count)
+            for (int i = 0; i < connectedDisplays.Count; ++i)
             {
-                uint bit = 1u << count;
+                uint bit = 1u << i;
 
                 // Check if the i-th bit is 1 in the bitmask.
                 if ((bitmask & bit) != 0)
                 {
-                    DisplayInfo displayInfo = connectedDisplays[count];
+                    DisplayInfo displayInfo = connectedDisplays[i];
                     // Only the index is stored in the mask. A bit decodes to whatever display
                     // currently holds that index.
                     selectedDisplays.Add(new MultiMonitorDisplayInfo(displayInfo.Bounds));
