@@ -117,18 +117,18 @@ namespace Obrotro.Settings.Library
 
 						for (int i = 0; i < artificialMonitorCount; i++)
 						{
-							var monitorTuple = _artificialMonitorLayout.ArtificialMonitors[i];
+							var monitor = _artificialMonitorLayout.ArtificialMonitors[i];
 
-							var monitorRect = monitorTuple.LayoutRect;
+							var monitorRect = monitor.LayoutRect;
 
 							// Edges are stored in hundredths: left 0.5 with width 0.5 gives left
 							// 50 and right 100.
-							int layoutLeft = (int)Math.Round((monitorRect.Left * 100));
-							int layoutTop = (int)Math.Round((monitorRect.Top * 100));
-							int layoutRight = (int)Math.Round((monitorRect.Right * 100));
-							int layoutBottom = (int)Math.Round((monitorRect.Bottom * 100));
+							int layoutLeft = (int)Math.Round(monitorRect.Left * 100);
+							int layoutTop = (int)Math.Round(monitorRect.Top * 100);
+							int layoutRight = (int)Math.Round(monitorRect.Right * 100);
+							int layoutBottom = (int)Math.Round(monitorRect.Bottom * 100);
 							// The cast truncates, so a DPI of 96.7 is stored as 96.
-							int dpi = (int)monitorTuple.DPI;
+							int dpi = (int)monitor.DPI;
 							// The rect is written twice; loading reads only the first copy and the
 							// DPI.
 							key.SetValue($"MonitorTable_Monitor[{i}]", $"{{{layoutLeft},{layoutTop},{layoutRight},{layoutBottom}}}:{{{layoutLeft},{layoutTop},{layoutRight},{layoutBottom}}}:{{{dpi}}}", RegistryValueKind.String);
