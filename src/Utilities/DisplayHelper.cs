@@ -62,7 +62,7 @@ static class DisplayHelper
     public static int GetDisplayCount()
     {
         int count = 0;
-        bool EnumDisplayMonitorsCallback(IntPtr p1, IntPtr p2, ref PInvoke.RECT p3, IntPtr p4)
+        bool EnumDisplayMonitorsCallback(IntPtr hMonitor, IntPtr hdcMonitor, ref PInvoke.RECT lprcMonitor, IntPtr dwData)
         {
             count++;
             return true;
@@ -171,10 +171,10 @@ static class DisplayHelper
         var layout = GetDisplayLayout();
 
         List<DisplayInfo> displays = new List<DisplayInfo>();
-        foreach (var l in layout)
+        foreach (var display in layout)
         {
-            if (rect.Contains(l.Bounds))
-                displays.Add(l);
+            if (rect.Contains(display.Bounds))
+                displays.Add(display);
         }
 
         return displays;
@@ -194,7 +194,7 @@ static class DisplayHelper
             return DefaultDpiScale;
 
         var hr = PInvoke.GetDpiForMonitor(hMonitor, PInvoke.MONITOR_DPI_TYPE.MDT_EFFECTIVE_DPI, out uint dpiX, out uint dpiY);
-        if (hr == 0)
+        if (hr == (int)PInvoke.HRESULT.S_OK)
             return (float)dpiX / 96.0f;
 
         return DefaultDpiScale;
