@@ -37,7 +37,7 @@ namespace Obrotro.Settings.Library
         {
             // Only a null path selects registry mode. Any other path, even an empty one, selects
             // the file.
-            return configFilePath != null ? new FileDataStore(uniqueId, configFilePath, writing) : (DataStore)new RegistryDataStore(uniqueId, writing);
+            return configFilePath != null ? new FileDataStore(uniqueId, configFilePath, writing) : new RegistryDataStore(uniqueId, writing);
         }
 
         protected DataStore(string uniqueId, bool writing)
