@@ -26,7 +26,7 @@ namespace Obrotro.Settings.Library
             {
                 var key = @"SOFTWARE\Policies\Obrotro\ICA Client\" + registrySubKey;
                 using (var machinePolicyRegKey = Registry.LocalMachine.OpenSubKey(key, false))
-                using (var userAppRegKey = Registry.CurrentUser.OpenSubKey(key, false))
+                using (var userPolicyRegKey = Registry.CurrentUser.OpenSubKey(key, false))
                 {
                     // Lookups are case-insensitive, so option names differing only by case throw
                     // here and fall into the catch below.
@@ -36,7 +36,7 @@ namespace Obrotro.Settings.Library
                             x, 
                             defaultValue, 
                             machinePolicyRegKey, 
-                            userAppRegKey, 
+                            userPolicyRegKey, 
                             gacsKey),
                         StringComparer.OrdinalIgnoreCase);
                 }
@@ -60,7 +60,7 @@ namespace Obrotro.Settings.Library
         /// Precedence is machine policy, then shared config, then the user's policy key, then
         /// defaultValue. An exception affects only this option, which gets the default.
         /// </summary>
-        private static bool FetchSetting(string name, bool defaultValue, RegistryKey machinePolicyRegKey, RegistryKey userAppRegKey, string gacsKey)
+        private static bool FetchSetting(string name, bool defaultValue, RegistryKey machinePolicyRegKey, RegistryKey userPolicyRegKey, string gacsKey)
         {
             try
             {
@@ -71,7 +71,7 @@ namespace Obrotro.Settings.Library
                     result = ReadBoolFromSharedConfig(gacsKey, name);
                     if (result == null)
                     {
-                        result = RegistryHelper.ReadBool(userAppRegKey, name);
+                        result = RegistryHelper.ReadBool(userPolicyRegKey, name);
                     }
                 }
 
